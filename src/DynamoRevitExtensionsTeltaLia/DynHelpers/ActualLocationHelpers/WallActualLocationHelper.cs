@@ -15,7 +15,7 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
     using DynamoCoreExtensionsTeltaLia;
     using DynamoRevitExtensionsTeltaLia.RvtElementsSuppsDynRvt;
     using global::DynamoRevitExtensionsTeltaLia.Lib.Extensions;
-    using RevitExtensionsTeltaLia.Extensions;
+    using static RevitExtensionsTeltaLia.Extensions;
 
     using Arc = Autodesk.DesignScript.Geometry.Arc;
     using Curve = Autodesk.DesignScript.Geometry.Curve;
@@ -127,7 +127,7 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
 
                     if (!MathComparisonUtils.IsAlmostZero(baseProfileMovement) && double.IsFinite(baseProfileMovement))
                     {
-                        baselineCurve = topBaselineCurve.Translate(direction.Normalized().Scale(baseProfileMovement)) as
+                        baselineCurve = baselineCurve.Translate(direction.Normalized().Scale(baseProfileMovement)) as
                                         Curve;
                     }
 

@@ -26,6 +26,14 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
         public T RVTElement => _elementRvt;
         #endregion
 
+        #region constructors
+        protected ActualLocationHelper(Element element)
+        {
+            _element = element;
+            _elementRvt = element.InternalElement as T;
+        }
+        #endregion
+
         #region methods
         // MUST BE IMPLEMENTED BY A DERIVED CLASS
         public abstract Geometry GetActualLocation(out LocationError error, out string exceptionMessage);
