@@ -257,12 +257,6 @@ namespace Autodesk.DesignScript.Geometry
         {
             return point.Add(Normal.Scale(-2 * Origin.VectorTo(point).Dot(Normal)));
         }
-
-        internal override Geometry Map(Func<Point, Point> move)
-        {
-            Point origin = move(Origin);
-            return new Plane(origin, origin.VectorTo(move(Origin.Add(Normal))));
-        }
     }
 
     public class Curve : Geometry
@@ -470,11 +464,6 @@ namespace Autodesk.DesignScript.Geometry
 
         internal List<Curve> Curves { get; }
 
-        internal override Point PointAt(double parameter)
-        {
-            return parameter <= 0 ? Curves[0].StartPoint : Curves[Curves.Count - 1].EndPoint;
-        }
-
         // Chains the curves from the first one's end, turning a curve round where its end meets the chain.
         public static PolyCurve ByJoinedCurves(IEnumerable<Curve> curves, double joinTolerance)
         {
@@ -594,11 +583,6 @@ namespace Autodesk.DesignScript.Geometry
 
         public override Vertex[] Vertices => _boundary.Select(point => new Vertex(point)).ToArray();
 
-        internal override Geometry Map(Func<Point, Point> move)
-        {
-            return new Surface(_boundary.Select(move).ToList());
-        }
-
         // On the polygon's plane and inside it or on its boundary.
         internal virtual bool Contains(Point point)
         {
@@ -643,40 +627,9 @@ namespace Autodesk.DesignScript.Geometry
             return list.Count > 0 ? new PolySurface(list) : throw new ArgumentException("No surface to join.");
         }
 
-        public override double Area => _surfaces.Sum(surface => surface.Area);
-
-        public override Vector NormalAtParameter(double u, double v)
-        {
-            return _surfaces[0].NormalAtParameter(u, v);
-        }
-
         public override Face[] Faces => _surfaces.SelectMany(surface => surface.Faces).ToArray();
 
-        public override Vertex[] Vertices
-        {
-            get
-            {
-                List<Point> points = new List<Point>();
-                foreach (Vertex vertex in _surfaces.SelectMany(surface => surface.Vertices))
-                {
-                    if (!points.Any(point => point.IsAlmostEqualTo(vertex.PointGeometry)))
-                    {
-                        points.Add(vertex.PointGeometry);
-                    }
-                }
-                return points.Select(point => new Vertex(point)).ToArray();
-            }
-        }
-
-        internal override Geometry Map(Func<Point, Point> move)
-        {
-            return new PolySurface(_surfaces.Select(surface => (Surface)surface.Map(move)).ToList());
-        }
-
-        internal override bool Contains(Point point)
-        {
-            return _surfaces.Any(surface => surface.Contains(point));
-        }
+        public override Vertex[] Vertices => _surfaces.SelectMany(surface => surface.Vertices).ToArray();
     }
 
     public class Solid : Topology
