@@ -2,6 +2,7 @@ using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure.StructuralSections;
 using DynamoRevitExtensionsTeltaLia.DynElementsSuppsDynRvt;
+using DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers;
 using Revit.Elements;
 using RevitServices.Persistence;
 using Xunit;
@@ -39,7 +40,14 @@ namespace DynamoRevitExtensionsTeltaLia.Tests
             column.InternalElement.Parameters[BuiltInParameter.FAMILY_TOP_LEVEL_PARAM] = new Parameter(Level(12));
 
             Assert.True(column.SuppsDynRvtColumn().HasActualLocation());
-            AssertLine(column.SuppsDynRvtColumn().GetActualLocation(out _, out _), 1.524, 1.524, 0.3048, 1.524, 1.524, 3.3528);
+            AssertLine(column.SuppsDynRvtColumn().GetActualLocation(out var error, out _), 1.524, 1.524, 0.3048, 1.524, 1.524, 3.3528);
+            Assert.Equal(LocationError.NoError, error);
+
+            // On levels above zero the point stands at its base level: the level elevation is not added to it a second time.
+            var upper = Column(new LocationPoint { Point = P(5, 5, 10) }, (BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, 1), (BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM, -1));
+            upper.InternalElement.Parameters[BuiltInParameter.FAMILY_BASE_LEVEL_PARAM] = new Parameter(Level(10));
+            upper.InternalElement.Parameters[BuiltInParameter.FAMILY_TOP_LEVEL_PARAM] = new Parameter(Level(22));
+            AssertLine(upper.SuppsDynRvtColumn().GetActualLocation(out _, out _), 1.524, 1.524, 3.3528, 1.524, 1.524, 6.4008);
         }
 
         [Fact]
@@ -67,7 +75,9 @@ namespace DynamoRevitExtensionsTeltaLia.Tests
         [Fact]
         public void ALocationPointAloneIsNotSupported()
         {
-            Assert.Throws<NotSupportedException>(() => ColumnAt().SuppsDynRvtColumn().GetActualLocation(out _, out _));
+            LocationError error = LocationError.NoError;
+            Assert.Throws<NotSupportedException>(() => ColumnAt().SuppsDynRvtColumn().GetActualLocation(out error, out _));
+            Assert.Equal(LocationError.ColumnGeometryNotSupported, error);
         }
 
         [Fact]

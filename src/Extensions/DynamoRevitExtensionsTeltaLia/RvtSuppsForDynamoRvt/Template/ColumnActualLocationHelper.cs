@@ -26,7 +26,7 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
         public override Geometry GetActualLocation(out LocationError error, out string exceptionMessage)
         {
             ActualLocationCurveState actualLocationCurveState = getActualLocationState();
-            error = LocationError.ColumnGeometryNotSupported;
+            error = LocationError.NoError;
             exceptionMessage = "";
             if (actualLocationCurveState == ActualLocationCurveState.HasActualLocation_ByDrivingCurve)
             {
@@ -72,8 +72,8 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
                     }
                     double startZ = Converter.FromRevit(startLevel.ProjectElevation + baseOffset);
                     double endZ = Converter.FromRevit(endLevel.ProjectElevation + topOffset);
-                    start = Point.ByCoordinates(location.X, location.Y, location.Z + startZ);
-                    end = Point.ByCoordinates(location.X, location.Y, location.Z + endZ);
+                    start = Point.ByCoordinates(location.X, location.Y, startZ);
+                    end = Point.ByCoordinates(location.X, location.Y, endZ);
                     if (!start.IsAlmostEqualTo(end))
                     {
                         return Line.ByStartPointEndPoint(start, end);
@@ -151,6 +151,7 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
                     }
                 }
             }
+            error = LocationError.ColumnGeometryNotSupported;
             throw new NotSupportedException("Element not supported.");
         }
 
