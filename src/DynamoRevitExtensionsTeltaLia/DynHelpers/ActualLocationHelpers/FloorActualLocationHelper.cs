@@ -48,9 +48,9 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
                 return null;
             }
             var bb = surface.GetBoundingBox();
-            UV normalizedUV = bb.Min + (0.5 * (bb.Max - bb.Min));             
-            var normal = surface.ComputeNormal(normalizedUV);              
-            var workPlane = Plane.ByOriginNormal(surface.Evaluate(normalizedUV).ToPoint(), normal.ToVector());
+            UV centerUV = bb.Min + (0.5 * (bb.Max - bb.Min));             
+            var normal = surface.ComputeNormal(centerUV);              
+            var workPlane = Plane.ByOriginNormal(surface.Evaluate(centerUV).ToPoint(), normal.ToVector());
             if (workPlane == null)
             {
                 error = LocationError.FloorGeometryNotSupported;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq.Expressions;
 
 namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
 {
@@ -180,16 +179,16 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
 
         private bool ifElementHasNotModifiedGeometry()
         {
-            var p26 = RVTElement.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.STRUCTURAL_FRAME_CUT_LENGTH);
-            var p27 = RVTElement.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.INSTANCE_LENGTH_PARAM);
-            if (p26 != null && p27 != null)
+            var cutLength = RVTElement.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.STRUCTURAL_FRAME_CUT_LENGTH);
+            var instanceLength = RVTElement.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.INSTANCE_LENGTH_PARAM);
+            if (cutLength != null && instanceLength != null)
             {
-                var p70 = RVTElement.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.START_EXTENSION);
-                var p71 = RVTElement.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.END_EXTENSION);
-                var p26Double = p70 != null ? p70.AsDouble() : 0;
-                var p27Double = p71 != null ? p71.AsDouble() : 0;
+                var startExtension = RVTElement.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.START_EXTENSION);
+                var endExtension = RVTElement.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.END_EXTENSION);
+                var startExtensionValue = startExtension != null ? startExtension.AsDouble() : 0;
+                var endExtensionValue = endExtension != null ? endExtension.AsDouble() : 0;
                 if (
-                    Autodesk.Revit.DB.MathComparisonUtils.IsAlmostEqual(Math.Round(p26.AsDouble(), 5), Math.Round((p27.AsDouble() + p26Double + p27Double), 5)))
+                    Autodesk.Revit.DB.MathComparisonUtils.IsAlmostEqual(Math.Round(cutLength.AsDouble(), 5), Math.Round((instanceLength.AsDouble() + startExtensionValue + endExtensionValue), 5)))
                 {
                     return true;
                 }
@@ -199,10 +198,10 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
 
         private bool ifElementIsPlanar()
         {
-            var csEramBasisLocationCurve = this.csOnElementLocationCurve(0.0);
+            var csOnLocationCurve = this.csOnElementLocationCurve(0.0);
             if (
-                Autodesk.Revit.DB.MathComparisonUtils.IsAlmostZero(csEramBasisLocationCurve.XAxis.Z)
-                & Autodesk.Revit.DB.MathComparisonUtils.IsAlmostZero(csEramBasisLocationCurve.YAxis.Z)
+                Autodesk.Revit.DB.MathComparisonUtils.IsAlmostZero(csOnLocationCurve.XAxis.Z)
+                & Autodesk.Revit.DB.MathComparisonUtils.IsAlmostZero(csOnLocationCurve.YAxis.Z)
                 )
             {
                 return true;
@@ -212,9 +211,9 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
 
         private bool ifElementIsNotRotated()
         {
-            var csEramBasisLocationCurve = this.csOnElementLocationCurve(0.0);
+            var csOnLocationCurve = this.csOnElementLocationCurve(0.0);
             if (
-                Autodesk.Revit.DB.MathComparisonUtils.IsAlmostEqual(Math.Abs(csEramBasisLocationCurve.XAxis.X + csEramBasisLocationCurve.XAxis.Y), 1)
+                Autodesk.Revit.DB.MathComparisonUtils.IsAlmostEqual(Math.Abs(csOnLocationCurve.XAxis.X + csOnLocationCurve.XAxis.Y), 1)
                 )
             {
                 return true;
