@@ -46,12 +46,7 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
                 return null;
             }
 
-            var revitCurve = DrivingCurve;
-            if (revitCurve != null)
-            {
-                return extendStartEndIfApplied(revitCurve.ToProtoType(), ref error, ref exceptionMessage);
-            }
-            return null;
+            return extendStartEndIfApplied(DrivingCurve.ToProtoType(), ref error, ref exceptionMessage);
         }
 
         protected Autodesk.DesignScript.Geometry.Line byLineTransform(ref LocationError error, ref string exceptionMessage)
@@ -67,8 +62,7 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
             }
             else
             {
-                var i = byCurveTransformCsTransformation.MirrorCs_Plane_NormalIsYAxis;
-                return byCurveTransform(0, ref error, ref exceptionMessage, 90, i) as Autodesk.DesignScript.Geometry.Arc;
+                return byCurveTransform(0, ref error, ref exceptionMessage, 90, byCurveTransformCsTransformation.MirrorCs_Plane_NormalIsYAxis) as Autodesk.DesignScript.Geometry.Arc;
             }
         }
 
