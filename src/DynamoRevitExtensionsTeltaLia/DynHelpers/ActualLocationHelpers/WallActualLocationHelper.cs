@@ -13,7 +13,6 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
     using static Revit.Elements.ElementWrapper;
 
     using DynamoCoreExtensionsTeltaLia;
-    using DynamoRevitExtensionsTeltaLia.RvtElementsSuppsDynRvt;
     using global::DynamoRevitExtensionsTeltaLia.Lib.Extensions;
     using static RevitExtensionsTeltaLia.Extensions;
 
@@ -327,7 +326,7 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
                             }
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // ignored
                     }
@@ -409,40 +408,40 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
                 return;
             }
 
-            int index_0 = vertices.FindIndex(x => x.IsAlmostEqualTo(bottomPoint));
-            int index_1 = vertices.FindIndex(x => x.IsAlmostEqualTo(topPoint));
+            int bottomIndex = vertices.FindIndex(x => x.IsAlmostEqualTo(bottomPoint));
+            int topIndex = vertices.FindIndex(x => x.IsAlmostEqualTo(topPoint));
 
-            if (index_0 == -1 || index_1 == -1)
+            if (bottomIndex == -1 || topIndex == -1)
             {
                 return;
             }
 
-            int index_1_prev = (index_0 + vertices.Count - 1) % vertices.Count;
-            int index_2_next = (index_1 + 1) % vertices.Count;
+            int beforeBottomIndex = (bottomIndex + vertices.Count - 1) % vertices.Count;
+            int afterTopIndex = (topIndex + 1) % vertices.Count;
 
-            var A = vertices[index_1_prev];
-            var B = vertices[index_0]; // bottomPoint;
+            var A = vertices[beforeBottomIndex];
+            var B = vertices[bottomIndex]; // bottomPoint;
             var AB = B.Subtract(A.AsVector()).AsVector();
             var Bnew = bottomPoint.ProjectOnPlane(extPlane, AB);
 
-            A = vertices[index_2_next];
-            var T = vertices[index_1]; // topPoint;
+            A = vertices[afterTopIndex];
+            var T = vertices[topIndex]; // topPoint;
             var TA = T.Subtract(A.AsVector()).AsVector();
             var Tnew = topPoint.ProjectOnPlane(extPlane, TA);
 
-            vertices[index_0] = Bnew;
-            vertices[index_1] = Tnew;
+            vertices[bottomIndex] = Bnew;
+            vertices[topIndex] = Tnew;
 
-            var length = index_1 - index_0 - 1;
-            if (length != 0 && length >= 0)
+            var length = topIndex - bottomIndex - 1;
+            if (length > 0)
             {
-                vertices.RemoveRange((index_0 + 1) % vertices.Count, length);
+                vertices.RemoveRange((bottomIndex + 1) % vertices.Count, length);
             }
         }
 
         private Surface ProcessSurface(Surface surface, Plane centerPlane, Curve curve)
         {
-            var bottomSurface = surface;
+            var processedSurface = surface;
 
             var direction = Vector.ZAxis().ProjectVec(centerPlane);
 
@@ -483,48 +482,48 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
 
             if (corners.Count != 4)
             {
-                return bottomSurface;
+                return processedSurface;
             }
 
             if (surface.Faces.Length > 1)
             {
                 var dictionary = surface.Faces.Select((item, i) => new { Surface = item.SurfaceGeometry(), Index = i }).ToDictionary(x => x.Index, y => y.Surface);
-                var BottomDictionary = dictionary.FirstOrDefault(x => x.Value.Vertices.Any(y => y.PointGeometry.IsAlmostEqualTo(corners[0])));
-                var TopDictionary = dictionary.FirstOrDefault(x => x.Value.Vertices.Any(y => y.PointGeometry.IsAlmostEqualTo(corners[3])));
+                var bottomFace = dictionary.FirstOrDefault(x => x.Value.Vertices.Any(y => y.PointGeometry.IsAlmostEqualTo(corners[0])));
+                var topFace = dictionary.FirstOrDefault(x => x.Value.Vertices.Any(y => y.PointGeometry.IsAlmostEqualTo(corners[3])));
 
-                if (BottomDictionary.Value == null || TopDictionary.Value == null)
+                if (bottomFace.Value == null || topFace.Value == null)
                 {
-                    return bottomSurface;
+                    return processedSurface;
                 }
 
                 try
                 {
-                    var List1 = GetSortedPoints(BottomDictionary.Value, actualNormal, corners[0]);
-                    RemovePoints(ref List1, halfExtrusionStartPlane, corners[0], corners[1]);
-                    var s = Surface.ByPerimeterPoints(List1.RemoveCollinearPoints());
+                    var bottomPoints = GetSortedPoints(bottomFace.Value, actualNormal, corners[0]);
+                    RemovePoints(ref bottomPoints, halfExtrusionStartPlane, corners[0], corners[1]);
+                    var s = Surface.ByPerimeterPoints(bottomPoints.RemoveCollinearPoints());
 
                     if (s != null)
                     {
-                        dictionary[BottomDictionary.Key] = s;
+                        dictionary[bottomFace.Key] = s;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // ignored
                 }
 
                 try
                 {
-                    var List2 = GetSortedPoints(TopDictionary.Value, actualNormal, corners[3]);
-                    RemovePoints(ref List2, halfExtrusionEndPlane, corners[3], corners[2]);
-                    var s = Surface.ByPerimeterPoints(List2.RemoveCollinearPoints());
+                    var topPoints = GetSortedPoints(topFace.Value, actualNormal, corners[3]);
+                    RemovePoints(ref topPoints, halfExtrusionEndPlane, corners[3], corners[2]);
+                    var s = Surface.ByPerimeterPoints(topPoints.RemoveCollinearPoints());
 
                     if (s != null)
                     {
-                        dictionary[TopDictionary.Key] = s;
+                        dictionary[topFace.Key] = s;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // ignored
                 }
@@ -533,10 +532,10 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
                 {
                     if (PolySurface.ByJoinedSurfaces(dictionary.Values.ToList()) is PolySurface polySurface)
                     {
-                        bottomSurface = polySurface;
+                        processedSurface = polySurface;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // ignored
                 }
@@ -552,16 +551,16 @@ namespace DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers
 
                     if (s != null)
                     {
-                        bottomSurface = s;
+                        processedSurface = s;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // ignored
                 }
             }
 
-            return bottomSurface;
+            return processedSurface;
         }
     }
 }
