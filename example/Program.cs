@@ -15,7 +15,7 @@ XYZ P(double x, double y, double z) => new XYZ(x, y, z);
 CurveLoop Loop(params XYZ[] corners) => CurveLoop.Create(corners.Select((c, i) => (Curve)Line.CreateBound(c, corners[(i + 1) % corners.Length])).ToList());
 Solid OneFace(params CurveLoop[] loops) => new Solid(new[] { new Face(loops) });
 
-// J1a: a beam on the line (0,0,0)-(20,0,0), its instance moved to (10,0,-1).
+// A beam on the line (0,0,0)-(20,0,0), its instance moved to (10,0,-1).
 var beam = document.Add(new Autodesk.Revit.DB.FamilyInstance
 {
     Category = new Category { BuiltInCategory = BuiltInCategory.OST_StructuralFraming },
@@ -23,7 +23,7 @@ var beam = document.Add(new Autodesk.Revit.DB.FamilyInstance
 });
 beam.Transform.Origin = P(10, 0, -1);
 
-// J2b: a column at (5,5,0) between a level at 0 ft (offset 1 ft) and a level at 12 ft (offset -1 ft).
+// A column at (5,5,0) between a level at 0 ft (offset 1 ft) and a level at 12 ft (offset -1 ft).
 var column = document.Add(new Autodesk.Revit.DB.FamilyInstance
 {
     Category = new Category { BuiltInCategory = BuiltInCategory.OST_StructuralColumns },
@@ -34,12 +34,12 @@ column.Parameters[BuiltInParameter.FAMILY_TOP_LEVEL_PARAM] = new Parameter(docum
 column.Parameters[BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM] = new Parameter(1);
 column.Parameters[BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM] = new Parameter(-1);
 
-// J3a: a structural floor whose top face, 10 x 8 ft at z 0, has a 2 x 2 ft opening.
+// A structural floor whose top face, 10 x 8 ft at z 0, has a 2 x 2 ft opening.
 var floor = document.Add(new Autodesk.Revit.DB.Floor());
 floor.Parameters[BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL] = new Parameter(1);
 floor.Solids.Add(OneFace(Loop(P(0, 0, 0), P(10, 0, 0), P(10, 8, 0), P(0, 8, 0)), Loop(P(4, 3, 0), P(4, 5, 0), P(6, 5, 0), P(6, 3, 0))));
 
-// J4a: a wall on (0,0,0)-(20,0,0), 10 ft high, with its exterior face at y 0.5 ft.
+// A wall on (0,0,0)-(20,0,0), 10 ft high, with its exterior face at y 0.5 ft.
 var wall = document.Add(new Autodesk.Revit.DB.Wall { Location = new LocationCurve { Curve = Line.CreateBound(P(0, 0, 0), P(20, 0, 0)) } });
 wall.Parameters[BuiltInParameter.WALL_HEIGHT_TYPE_OFFSET] = new Parameter(10);
 wall.Solids.Add(OneFace(Loop(P(0, 0.5, 0), P(0, 0.5, 10), P(20, 0.5, 10), P(20, 0.5, 0))));

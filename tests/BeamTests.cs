@@ -10,7 +10,7 @@ using FamilyInstance = Autodesk.Revit.DB.FamilyInstance;
 
 namespace DynamoRevitExtensionsTeltaLia.Tests
 {
-    // J1: a beam's actual location.
+    // A beam's actual location.
     public class BeamTests
     {
         private static StructuralFraming Beam(Curve location, params (BuiltInParameter, double)[] parameters)

@@ -11,7 +11,7 @@ using FamilyInstance = Autodesk.Revit.DB.FamilyInstance;
 
 namespace DynamoRevitExtensionsTeltaLia.Tests
 {
-    // J2: a column's actual location. Levels are read through DocumentManager's current document.
+    // A column's actual location. Levels are read through DocumentManager's current document.
     public class ColumnTests
     {
         private readonly Document _document = new Document();

@@ -10,7 +10,7 @@ using Floor = Autodesk.Revit.DB.Floor;
 
 namespace DynamoRevitExtensionsTeltaLia.Tests
 {
-    // J3: a floor's actual location.
+    // A floor's actual location.
     public class FloorTests
     {
         private static Revit.Elements.Floor Slab(double isStructural, bool withSolid = true)

@@ -11,7 +11,7 @@ using DS = Autodesk.DesignScript.Geometry;
 
 namespace DynamoRevitExtensionsTeltaLia.Tests
 {
-    // J5 to J8: any element, curve-loop surfaces, plane equations, sorting points.
+    // Any element, curve-loop surfaces, plane equations, sorting points.
     public class HelperTests
     {
         [Theory]

@@ -10,7 +10,7 @@ using Wall = Autodesk.Revit.DB.Wall;
 
 namespace DynamoRevitExtensionsTeltaLia.Tests
 {
-    // J4: a wall's actual location.
+    // A wall's actual location.
     public class WallTests
     {
         private readonly Document _document = new Document();
