@@ -5,7 +5,6 @@ namespace DynamoRevitExtensionsTeltaLia.DynElementsSuppsDynRvt {
     public abstract class BaseDynSuppsDynRvt<T> where T : class {
         private T _item;
         protected BaseDynSuppsDynRvt(T item) {
-            _item = null;
             if (item == null) {
                 throw new ArgumentNullException("item", "Input item is null");
             }

@@ -46,10 +46,9 @@ namespace DynamoRevitExtensionsTeltaLia.DynElementsSuppsDynRvt.Revit {
 
 namespace DynamoRevitExtensionsTeltaLia.DynElementsSuppsDynRvt.Revit {
     public class ElementDynSuppsDynRvt<T, Q> : BaseDynSuppsDynRvt<T> where T : global::Revit.Elements.Element where Q : Autodesk.Revit.DB.Element{
-        // 가시부재 위치치
+        // 가시부재 위치
         private DynHelpers.ActualLocationHelpers.ActualLocationHelper<Q> _locationHelper;
         public ElementDynSuppsDynRvt(T item) : base(item) {
-            _locationHelper = null;
         }
         public DynHelpers.ActualLocationHelpers.ActualLocationHelper<Q> LocationHelper {
             get { return _locationHelper; }
@@ -66,12 +65,12 @@ namespace DynamoRevitExtensionsTeltaLia.DynElementsSuppsDynRvt.Revit {
             }
         }
 
-        // 가시부재 위치위치 여부
+        // 가시부재 위치 여부
         public bool HasActualLocation() {
             return _locationHelper != null && _locationHelper.HasActualLocation();
         }
 
-        // 가시부재 위치치
+        // 가시부재 위치
         public Autodesk.DesignScript.Geometry.Geometry GetActualLocation(out DynamoRevitExtensionsTeltaLia.DynHelpers.ActualLocationHelpers.LocationError error,
             out string exceptionMessage) {
             error = DynHelpers.ActualLocationHelpers.LocationError.NoError;
